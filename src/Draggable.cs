@@ -384,8 +384,8 @@ public class Draggable : MonoBehaviour
 
 			Question q = currentPanel.GetComponent<Question>();
 
-			//Get the index
-			currentIndex = q.index + (dir > 0 ? -1 : 1);
+			// The recycled panel takes the index beyond the new current one.
+			currentIndex = q.index + (dir > 0 ? 1 : -1);
 
 			UpdatePanel(currentIndex, swapPanel);
 
@@ -553,6 +553,7 @@ public class Draggable : MonoBehaviour
 		Question q = currentPanel.GetComponent<Question>();
 		q.Set(qs);
 		q.gameObject.SetActive(true);
+		Common.Instance.currentQuestion = qs;
 
 		return true;
 	}
