@@ -82,17 +82,17 @@ public class JobTests
 	{
 		using Server server = new Server(5, Tea);
 		using Player player = new Player(server);
-		player.Do("click Top");
+		player.Do("click Lower");
 		List<string> screen = player.Do("screen");
 		Assert.Contains("Button Top (no tap)", screen);
 		Assert.Contains("Button Lower (no tap)", screen);
-		Assert.Contains("TMP_Text TopPercent: 100%", screen);
-		Assert.Contains("TMP_Text LowerPercent: 0%", screen);
-		Assert.Contains("TMP_Text TopVotes: ﺪﺣﺍﻭ ﺕﻮﺻ", screen);
-		Assert.Contains("Image TopSelected #FFFFFF", screen);
-		Assert.DoesNotContain("Image LowerSelected #FFFFFF", screen);
-		player.Do("click Lower");
-		Assert.StartsWith("1\tالشاي\tالقهوة\tمشروب ساخن\t1\t0\t", server.Get("question?id=1"));
+		Assert.Contains("TMP_Text TopPercent: 0%", screen);
+		Assert.Contains("TMP_Text LowerPercent: 100%", screen);
+		Assert.Contains("TMP_Text LowerVotes: ﺪﺣﺍﻭ ﺕﻮﺻ", screen);
+		Assert.Contains("Image LowerSelected #FFFFFF", screen);
+		Assert.DoesNotContain("Image TopSelected #FFFFFF", screen);
+		player.Do("click Top");
+		Assert.StartsWith("1\tالشاي\tالقهوة\tمشروب ساخن\t0\t1\t", server.Get("question?id=1"));
 	}
 
 	[Fact]

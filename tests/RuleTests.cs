@@ -15,7 +15,7 @@ public class RuleTests
 	public RuleTests()
 	{
 		Engine.Reset();
-		foreach (Type type in new[] { typeof(StateManager), typeof(ClientManager), typeof(LoginManager) })
+		foreach (Type type in new[] { typeof(StateManager), typeof(Common), typeof(ClientManager), typeof(LoginManager) })
 		{
 			typeof(Singleton<>).MakeGenericType(type).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
@@ -263,5 +263,58 @@ public class RuleTests
 		}
 		Assert.Empty(comments);
 		Assert.False(answer.StartsWith("success"));
+	}
+
+	static void Drag(params float[] xs)
+	{
+		for (int i = 0; i < xs.Length; i++)
+		{
+			Input.touches.Add(new Touch { position = new Vector2(xs[i], 1500), phase = i == 0 ? TouchPhase.Began : i == xs.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved });
+			Engine.Frame(1 / 60f);
+			Input.touches.Clear();
+		}
+	}
+
+	[Fact]
+	public void ShortDragSpringsBackAndALongOneMovesOn()
+	{
+		using Server server = new Server(3, "a\tb\tc\t", "d\te\tf\t", "g\th\ti\t");
+		Make<ClientManager>().serverUrl = server.Url;
+		Make<Common>().debugText = Make<Text>();
+		GameObject area = new GameObject("Questions");
+		area.SetActive(false);
+		Draggable draggable = area.AddComponent<Draggable>();
+		draggable.parentCanvas = area.transform;
+		draggable.questionPanels = new List<Transform>();
+		for (int x = -490; x <= 490; x += 490)
+		{
+			Question question = Make<Question>(area);
+			question.transform.localPosition = new Vector3(x, 0, 0);
+			foreach (FieldInfo field in typeof(Question).GetFields().Where(f => f.FieldType.IsSubclassOf(typeof(Graphic)) || f.FieldType == typeof(Button)))
+			{
+				field.SetValue(question, new GameObject(field.Name).AddComponent(field.FieldType));
+			}
+			draggable.questionPanels.Add(question.transform);
+		}
+		area.SetActive(true);
+		while (Singleton<Common>.Instance.currentQuestion == null || Engine.Busy)
+		{
+			Thread.Sleep(5);
+			Engine.Frame(1 / 60f);
+		}
+		Run(3);
+		QuestionStruct first = Singleton<Common>.Instance.currentQuestion;
+		Transform panel = draggable.currentPanel;
+
+		// 40 past the start of the drag, short of the 50 that moves on: the panel follows, then springs back.
+		Drag(540, 530, 510, 490, 490);
+		Assert.True(panel.localPosition.x < -10);
+		Run(1);
+		Assert.Equal(0, panel.localPosition.x, 3);
+		Assert.Same(first, Singleton<Common>.Instance.currentQuestion);
+
+		Drag(540, 500, 400, 300);
+		Run(3);
+		Assert.NotSame(first, Singleton<Common>.Instance.currentQuestion);
 	}
 }
