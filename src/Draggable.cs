@@ -384,7 +384,7 @@ public class Draggable : MonoBehaviour
 
 			Question q = currentPanel.GetComponent<Question>();
 
-			// The recycled panel takes the index beyond the new current one.
+			//Get the index
 			currentIndex = q.index + (dir > 0 ? 1 : -1);
 
 			UpdatePanel(currentIndex, swapPanel);

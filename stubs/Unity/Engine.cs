@@ -118,7 +118,7 @@ namespace UnityEngine
 		/// Calls a message method, private ones and those declared on a base class included. An
 		/// exception is logged and the loop goes on, as in Unity.
 		/// </summary>
-		public static void Call(object target, string method)
+		internal static void Call(object target, string method)
 		{
 			string key = target.GetType() + "." + method;
 			if (!methods.TryGetValue(key, out MethodInfo info))

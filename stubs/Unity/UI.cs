@@ -6,7 +6,7 @@ namespace UnityEngine.Events
 {
 	public class UnityEvent
 	{
-		public class PersistentCall
+		internal class PersistentCall
 		{
 			public Object target;
 			public string method;
