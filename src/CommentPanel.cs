@@ -48,7 +48,7 @@ public class CommentPanel : PoolObject {
         textComment.text = ReverseText(commentString);
 
         textVotes.text = "+" + this.comment.votes;
-        textMoreLess.text = textMoreLess.text;
+        textMoreLess.text = "ﺮﺜﻛﺃ";
 
         ClearReplies();
 

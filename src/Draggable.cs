@@ -84,6 +84,7 @@ public class Draggable : MonoBehaviour
 		}
 
 		Common.Instance.currentQuestion = currentPanel.GetComponent<Question>().question;
+		playGameState.OnQuestionChanged();
 
 		init = false;
 		returnToCenter = true;

@@ -120,16 +120,17 @@ public class FadeHandler : MonoBehaviour
 			if (image != null)
 			{
 				TweenImageColor fade = t.GetComponent<TweenImageColor>();
-				// The tween is added on the first visit and captures the current color as the
-				// opaque end. Later visits reuse it and do not recapture the color.
+				// The tween is added on the first visit and captures the current alpha as the
+				// opaque end. Every visit takes the color shown now and keeps that alpha.
 				if (fade == null)
 				{
 					fade = t.gameObject.AddComponent<TweenImageColor>();
-
-					Color imgCol = image.color;
-					fade.startColor = new Color(imgCol.r, imgCol.g, imgCol.b, 0);
-					fade.endColor = new Color(imgCol.r, imgCol.g, imgCol.b, imgCol.a);
+					fade.endColor = image.color;
 				}
+
+				Color imgCol = image.color;
+				fade.startColor = new Color(imgCol.r, imgCol.g, imgCol.b, 0);
+				fade.endColor = new Color(imgCol.r, imgCol.g, imgCol.b, fade.endColor.a);
 
 				if (begin)
 				{
@@ -146,11 +147,12 @@ public class FadeHandler : MonoBehaviour
 				if (fade == null)
 				{
 					fade = t.gameObject.AddComponent<TweenTextColor>();
-
-					Color textCol = text.color;
-					fade.startColor = new Color(textCol.r, textCol.g, textCol.b, 0);
-					fade.endColor = new Color(textCol.r, textCol.g, textCol.b, textCol.a);
+					fade.endColor = text.color;
 				}
+
+				Color textCol = text.color;
+				fade.startColor = new Color(textCol.r, textCol.g, textCol.b, 0);
+				fade.endColor = new Color(textCol.r, textCol.g, textCol.b, fade.endColor.a);
 
 				if (begin)
 				{

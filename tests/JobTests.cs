@@ -123,17 +123,30 @@ public class JobTests
 	{
 		const string highlight = "Image FavoriteHighlight #FFCC00";
 		using Server server = new Server(1, Tea);
-		using Player player = new Player(server);
-		Assert.DoesNotContain(highlight, player.Do("screen"));
-		player.Do("click Favorite");
-		Assert.Contains(highlight, player.Do("screen"));
-		// The next batch brings the same question anew: what the phone keeps says it is a favourite.
-		player.Do("swipe left");
-		Assert.Contains(highlight, player.Do("screen"));
-		player.Do("click Favorite");
-		Assert.DoesNotContain(highlight, player.Do("screen"));
-		player.Do("swipe left");
-		Assert.DoesNotContain(highlight, player.Do("screen"));
+		string prefs;
+		using (Player player = new Player(server))
+		{
+			prefs = player.Prefs;
+			Assert.DoesNotContain(highlight, player.Do("screen"));
+			player.Do("click Favorite");
+			Assert.Contains(highlight, player.Do("screen"));
+			// The next batch brings the same question anew: what the phone keeps says it is a favourite.
+			player.Do("swipe left");
+			Assert.Contains(highlight, player.Do("screen"));
+			player.Do("click Favorite");
+			Assert.DoesNotContain(highlight, player.Do("screen"));
+			player.Do("swipe left");
+			Assert.DoesNotContain(highlight, player.Do("screen"));
+			player.Do("click Favorite");
+		}
+		// Started again on the same phone, the first question is lit at once, and one tap takes it
+		// out of the kept list.
+		using Player again = new Player(server, prefs);
+		Assert.Contains(highlight, again.Do("screen"));
+		again.Do("click Favorite");
+		again.Do("click Dashboard");
+		again.Do("click Favorites");
+		Assert.Contains("Text FavoriteTitle: No favorites!", again.Do("screen"));
 	}
 
 	[Fact]
@@ -225,6 +238,12 @@ public class JobTests
 		Assert.Equal(shown.Take(1), player.Do("screen").Where(l => l.StartsWith("TMP_Text Comment")));
 		player.Do("click Replies");
 		Assert.Equal(shown, player.Do("screen").Where(l => l.StartsWith("TMP_Text Comment")));
+		// A row reused on the next visit starts with its replies hidden, labelled "more".
+		player.Do("click Back");
+		player.Do("click Comments");
+		List<string> screen = player.Do("screen");
+		Assert.Contains("TMP_Text MoreLess: ﺮﺜﻛﺃ", screen);
+		Assert.Equal(shown.Take(1), screen.Where(l => l.StartsWith("TMP_Text Comment")));
 	}
 
 	[Fact]

@@ -107,6 +107,16 @@ public class RuleTests
 
 		Assert.True(fades.BeginFade(false, new List<TweenFadeTo>(), () => done++));
 		Assert.Equal(2, done);
+
+		// A child given another colour while faded out fades back in on that colour.
+		Assert.True(fades.BeginFade(false, faders, () => done++));
+		Run(3);
+		Assert.Equal(0, child.color.a, 3);
+		child.color = new Color(1, 0.4f, 0.2f, 1);
+		Assert.True(fades.BeginFade(true, faders, () => done++));
+		Run(3);
+		Assert.Equal(4, done);
+		Assert.Equal(new[] { 1, 0.4f, 0.2f, 1 }, new[] { child.color.r, child.color.g, child.color.b, child.color.a }, (x, y) => Math.Abs(x - y) < 0.001f);
 	}
 
 	[Fact]
@@ -285,6 +295,7 @@ public class RuleTests
 		area.SetActive(false);
 		Draggable draggable = area.AddComponent<Draggable>();
 		draggable.parentCanvas = area.transform;
+		draggable.playGameState = Make<PlayGameState>();
 		draggable.questionPanels = new List<Transform>();
 		for (int x = -490; x <= 490; x += 490)
 		{
