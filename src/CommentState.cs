@@ -350,7 +350,8 @@ public class CommentState : GameState
         if (selectedCommentPanel != null && question != null)
         {
             Debug.Log("Posting reply!");
-            Singleton<ClientManager>.Instance.PostReply(selectedCommentPanel.comment.primaryKey, fixedString, question.VotedOn(), (value) => { OnPostReplyComplete(selectedCommentPanel, value); });
+            CommentPanel commentPanel = selectedCommentPanel;
+            Singleton<ClientManager>.Instance.PostReply(commentPanel.comment.primaryKey, fixedString, question.VotedOn(), (value) => { OnPostReplyComplete(commentPanel, value); });
             // This per-panel flag blocks a second reply on the same comment until
             // OnPostReplyComplete clears it.
             selectedCommentPanel.replySubmitted = true;
@@ -370,7 +371,7 @@ public class CommentState : GameState
         //First clear replies in- case there's previous found replies from the last loading
         commentPanel.ClearReplies();
 
-        Vector3 position = commentPanel.transform.position;
+        Vector3 position = commentPanel.transform.localPosition;
         float height = commentPrefab.GetComponent<RectTransform>().rect.height;
 
         // Reply rows start one comment-row height down and are spaced with the comment prefab's
@@ -466,7 +467,7 @@ public class CommentState : GameState
     //callbacks
     public void OnCommentsComplete()
     {
-        for (int i = 0; i < comments.Count; i++)
+        for (int i = 0; i < commentPanels.Count; i++)
         {
             commentPanels[i].gameObject.SetActive(false);
         }

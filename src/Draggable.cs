@@ -270,9 +270,8 @@ public class Draggable : MonoBehaviour
 							isDragging = true;
 							startPoint = pos.x;
 							finishPoint = pos.x;
+							previousTouch = pos;
 						}
-
-						previousTouch = pos;
 					}
 
 					if (isDragging)

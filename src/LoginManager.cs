@@ -74,7 +74,7 @@ public class LoginManager : Singleton<LoginManager>
 		m_AccessTokenResponse.Token = PlayerPrefs.GetString(PLAYER_PREFS_TWITTER_USER_TOKEN);
 		m_AccessTokenResponse.TokenSecret = PlayerPrefs.GetString(PLAYER_PREFS_TWITTER_USER_TOKEN_SECRET);
 
-		if (!string.IsNullOrEmpty(m_AccessTokenResponse.Token) && !string.IsNullOrEmpty(m_AccessTokenResponse.ScreenName) && !string.IsNullOrEmpty(m_AccessTokenResponse.Token) && !string.IsNullOrEmpty(m_AccessTokenResponse.TokenSecret))
+		if (!string.IsNullOrEmpty(m_AccessTokenResponse.UserId) && !string.IsNullOrEmpty(m_AccessTokenResponse.ScreenName) && !string.IsNullOrEmpty(m_AccessTokenResponse.Token) && !string.IsNullOrEmpty(m_AccessTokenResponse.TokenSecret))
 		{
 			string succeededMessage = "LoadTwitterUserInfo - succeeded";
 			succeededMessage += "\n    UserId : " + m_AccessTokenResponse.UserId;
@@ -96,12 +96,12 @@ public class LoginManager : Singleton<LoginManager>
 
 	public void Click_SubmitAccessToken()
 	{
-		if (waitingForRequest == true)
+		if (waitingForRequest == true || m_RequestTokenResponse == null)
 			return;
 
 		waitingForRequest = true;
 		// Needs a request token from an earlier successful Click_GetAccessToken. Until then
-		// m_RequestTokenResponse is unset, and this line reads its Token.
+		// m_RequestTokenResponse is unset, and the check above ignores the tap.
 		StartCoroutine(Twitter.API.GetAccessToken(CONSUMER_KEY, CONSUMER_SECRET, m_RequestTokenResponse.Token, input_codeField.text, new Twitter.AccessTokenCallback(this.OnAccessTokenCallback)));
 	}
 

@@ -336,6 +336,8 @@ public class JobTests
 			prefs = player.Prefs;
 			player.Do("click Dashboard");
 			player.Do("click Login");
+			// A code sent before one was asked for is ignored, and asking still works.
+			player.Do("click SubmitCode");
 			string pin = player.Do("click GetCode").Select(l => Regex.Match(l, @"PIN (\d+)")).First(m => m.Success).Groups[1].Value;
 			player.Do("type Code " + pin);
 			player.Do("click SubmitCode");

@@ -326,6 +326,72 @@ public class RuleTests
 
 		Drag(540, 500, 400, 300);
 		Run(3);
-		Assert.NotSame(first, Singleton<Common>.Instance.currentQuestion);
+		QuestionStruct second = Singleton<Common>.Instance.currentQuestion;
+		Assert.NotSame(first, second);
+
+		// One pixel a frame adds up to a drag as well.
+		Drag(Enumerable.Range(0, 61).Select(i => 540f - i).ToArray());
+		Run(3);
+		Assert.NotSame(second, Singleton<Common>.Instance.currentQuestion);
+	}
+
+	/// <summary>
+	/// Runs frames until no request has been outstanding for a second and a half, as the player does.
+	/// </summary>
+	static void Settle()
+	{
+		for (int quiet = 0; quiet < 90; quiet++)
+		{
+			if (Engine.Busy)
+			{
+				quiet = 0;
+				Thread.Sleep(2);
+			}
+			Engine.Frame(1 / 60f);
+		}
+	}
+
+	static void Press(string name, Component parent = null)
+	{
+		Engine.Scene.First(g => g.name == name && g.activeInHierarchy && g.GetComponent<Button>() != null && (parent == null || g.transform.parent == parent.transform)).GetComponent<Button>().Press();
+	}
+
+	[Fact]
+	public void RepliesGoUnderTheirOwnCommentAndTheScreenLeavesWhenThePoolRanShort()
+	{
+		using Server server = new Server(5, "a\tb\tc\t");
+		server.Get("post_comment?question=1&text=one&voted=1");
+		server.Get("post_comment?question=1&text=two&voted=2");
+		server.Get("post_reply?comment=1&text=three&voted=1");
+		Type.GetType("Scene, Player").GetMethod("Build").Invoke(null, new object[] { server.Url, string.Empty, string.Empty });
+		Run(3);
+		Settle();
+		CommentState comments = Engine.Scene.First(g => g.name == "Comments").GetComponent<CommentState>();
+		Press("Comments");
+		Settle();
+		List<CommentPanel> rows = comments.scrollContent.Cast<Transform>().Select(t => t.GetComponent<CommentPanel>()).Where(p => p != null && p.gameObject.activeSelf).ToList();
+
+		// A reply row sits one row height below its comment, under the same parent.
+		Press("Replies", rows[0]);
+		Settle();
+		Assert.Equal(rows[0].transform.localPosition.y - 80, rows[0].replyPanels[0].transform.localPosition.y, 3);
+
+		// A reply reloads the comment it was sent on, though another's panel opened meanwhile.
+		Press("Reply", rows[0]);
+		comments.inputReplyText.text = "four";
+		Press("SendReply");
+		Press("Reply", rows[1]);
+		Settle();
+		Assert.Equal(2, rows[0].replyPanels.Count);
+
+		// With fewer rows than comments, leaving the screen still finishes.
+		Press("Back");
+		Settle();
+		comments.commentPool = new ObjectPool(comments.commentPrefab, 0, 1);
+		Press("Comments");
+		Settle();
+		Press("Back");
+		Settle();
+		Assert.False(comments.commentBehaviors.activeSelf);
 	}
 }
