@@ -336,19 +336,11 @@ public class RuleTests
 	}
 
 	/// <summary>
-	/// Runs frames until no request has been outstanding for a second and a half, as the player does.
+	/// The player's own Settle: frames until no request has been outstanding for a second and a half.
 	/// </summary>
 	static void Settle()
 	{
-		for (int quiet = 0; quiet < 90; quiet++)
-		{
-			if (Engine.Busy)
-			{
-				quiet = 0;
-				Thread.Sleep(2);
-			}
-			Engine.Frame(1 / 60f);
-		}
+		Type.GetType("Program, Player").GetMethod("Settle", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 	}
 
 	static void Press(string name, Component parent = null)
