@@ -168,12 +168,12 @@ public class DashboardPopupState : GameState
         // With no favorites, a single placeholder row is shown instead of the list.
         if (favorites.Length == 0)
         {
-            PoolObject poolObject1 = favoritePanelPool.Retrieve();
-            if (poolObject1 == null)
+            PoolObject placeholderObject = favoritePanelPool.Retrieve();
+            if (placeholderObject == null)
             {
                 return;
             }
-            FavoritePanel panel = poolObject1.GetComponent<FavoritePanel>();
+            FavoritePanel panel = placeholderObject.GetComponent<FavoritePanel>();
             panel.Setup("No favorites!", string.Empty);
             panel.transform.SetParent(favoritesContentPanel);
             panel.gameObject.SetActive(true);

@@ -35,13 +35,13 @@ public class Question : MonoBehaviour
     /// </summary>
     string ReverseText(string source)
     {
-        char[] Text1Array = new char[source.Length];
+        char[] chars = new char[source.Length];
 
         for (int i = 0; i <= source.Length - 1; i++)
         {
-            Text1Array[Text1Array.Length - 1 - i] = source[i];
+            chars[chars.Length - 1 - i] = source[i];
         }
-        return new string(Text1Array);
+        return new string(chars);
     }
 
 

@@ -24,13 +24,13 @@ public class ReplyPanel : PoolObject
 
     string ReverseText(string source)
     {
-        char[] Text1Array = new char[source.Length];
+        char[] chars = new char[source.Length];
 
         for (int i = 0; i <= source.Length - 1; i++)
         {
-            Text1Array[Text1Array.Length - 1 - i] = source[i];
+            chars[chars.Length - 1 - i] = source[i];
         }
-        return new string(Text1Array);
+        return new string(chars);
     }
 
     public void Setup(QuestionStruct question, Reply reply)
