@@ -149,7 +149,7 @@ public class CommentPanel : PoolObject {
 
         // Pooled panels are returned before the list is cleared, or they would stay taken.
         for (int i = 0; i < replyPanels.Count; i++) {
-            replyPanels[i].GetComponent<ReplyPanel>().MakeAvailable();
+            replyPanels[i].MakeAvailable();
         }
 
         replyPanels.Clear();

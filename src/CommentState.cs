@@ -79,7 +79,7 @@ public class CommentState : GameState
 
     public override void OnTransitionIn()
     {
-        commentBehaviors.gameObject.SetActive(true);
+        commentBehaviors.SetActive(true);
         QuestionStruct question = Singleton<Common>.Instance.currentQuestion;
         // "-1" is sent when there is no current question.
         string id = "-1";
@@ -241,7 +241,7 @@ public class CommentState : GameState
     public override void OnTransitionOutComplete()
     {
         base.OnTransitionOutComplete();
-        commentBehaviors.gameObject.SetActive(false);
+        commentBehaviors.SetActive(false);
     }
 
     //UI Callbacks

@@ -34,7 +34,7 @@ public class DashboardPopupState : GameState
 
     public override void OnTransitionIn()
     {
-        dashboardBehaviours.gameObject.SetActive(true);
+        dashboardBehaviours.SetActive(true);
 
         currentSlider = dashboardPanel;
         dashboardPanel.gameObject.SetActive(true);
@@ -46,7 +46,7 @@ public class DashboardPopupState : GameState
 
     public override void OnTransitionOut()
     {
-        dashboardBehaviours.gameObject.SetActive(true);
+        dashboardBehaviours.SetActive(true);
 
         // While the dashboard panel is up, its slide-out ends the transition, and any other
         // sub-panel slides out alongside without being waited for. Otherwise the transition ends
@@ -91,7 +91,7 @@ public class DashboardPopupState : GameState
 
     public override void OnTransitionOutComplete()
     {
-        dashboardBehaviours.gameObject.SetActive(false);
+        dashboardBehaviours.SetActive(false);
         base.OnTransitionOutComplete();
     }
 

@@ -80,7 +80,7 @@ public class Draggable : MonoBehaviour
 			UpdatePanel(i - 1, questionPanels[i]);
 
 			//offset panels
-			questionPanels[i].transform.localPosition += new Vector3(490, 0, 0);
+			questionPanels[i].localPosition += new Vector3(490, 0, 0);
 		}
 
 		Common.Instance.currentQuestion = currentPanel.GetComponent<Question>().question;
@@ -378,7 +378,7 @@ public class Draggable : MonoBehaviour
 
 		if (swapPanel != null)
 		{
-			Vector3 newPos = currentPanel.transform.localPosition;
+			Vector3 newPos = currentPanel.localPosition;
 			newPos.x += (490 * dir);
 			swapPanel.localPosition = newPos;
 
@@ -467,10 +467,9 @@ public class Draggable : MonoBehaviour
 
 		dir.x = -Mathf.Sign(currentPanel.localPosition.x);
 
-		Vector3 diff = new Vector3();
 		// Each step is clamped to the remaining distance, so the panel stops exactly at 0 instead
 		// of overshooting. At 500 per second and 60 fps one step is about 8.3.
-		diff =  Mathf.Min(Mathf.Abs(currentPanel.localPosition.x), autoSpeed * Time.deltaTime) * dir;
+		Vector3 diff = Mathf.Min(Mathf.Abs(currentPanel.localPosition.x), autoSpeed * Time.deltaTime) * dir;
 		
 		for (int i = 0; i < questionPanels.Count; i++)
 		{
@@ -479,7 +478,7 @@ public class Draggable : MonoBehaviour
 
 
 		//Check goal
-		if (Mathf.Abs(currentPanel.transform.localPosition.x) <= 0.1f)
+		if (Mathf.Abs(currentPanel.localPosition.x) <= 0.1f)
 		{
 			goalReachedCount++;
 

@@ -33,7 +33,7 @@ public class FadeHandler : MonoBehaviour
 		// The pool is created on the first call. Its timers are moved under this object's parent.
 		if (timerPool == null)
 		{
-			timerPool = (new ObjectPool(timerPrefab, 10, 1000));
+			timerPool = new ObjectPool(timerPrefab, 10, 1000);
 
 			List<PoolObject> timers = timerPool.RetrieveAll();
 			for (int i = 0; i < timers.Count; i++)
@@ -44,7 +44,7 @@ public class FadeHandler : MonoBehaviour
 
 		if(parentFaders == null)
 		{
-			Debug.LogError($"No faders given.");
+			Debug.LogError("No faders given.");
 			return false;
 		}
 

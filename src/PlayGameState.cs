@@ -31,7 +31,7 @@ public class PlayGameState : GameState {
     /// </summary>
     public override void OnTransitionIn()
     {
-        playGameController.gameObject.SetActive(true);
+        playGameController.SetActive(true);
 
 
         Singleton<Common>.Instance.buttonsFadeHandler.BeginFade(true, parentFaders, OnTransitionInComplete);
@@ -64,7 +64,7 @@ public class PlayGameState : GameState {
     public override void OnTransitionOutComplete()
     {
         base.OnTransitionOutComplete();
-        playGameController.gameObject.SetActive(false);
+        playGameController.SetActive(false);
     }
 
     /// <summary>

@@ -92,13 +92,13 @@ public class QuestionStruct
 	{
 		 // Max(1, ...) avoids division by zero, so no votes gives "0%". With counts 1 and 2 the
 		 // results are 33.3% and 66.7%.
-		 float calc = ((float)firstVoteCount / (float)Mathf.Max(1,(firstVoteCount + secondVoteCount))) * 100;
+		 float calc = ((float)firstVoteCount / Mathf.Max(1, firstVoteCount + secondVoteCount)) * 100;
 		return (Math.Round((decimal)calc, 1).ToString() + "%");
 	}
 
 	public string GetSecondPercent()
 	{
-		float calc = ((float)secondVoteCount / (float)Mathf.Max(1,(firstVoteCount + secondVoteCount))) * 100;
+		float calc = ((float)secondVoteCount / Mathf.Max(1, firstVoteCount + secondVoteCount)) * 100;
 		return (Math.Round((decimal)calc, 1).ToString() + "%");
 	}
 
