@@ -107,7 +107,7 @@ public class Question : MonoBehaviour
             topQuestionSmallText.gameObject.SetActive(true);
             {
                 var str = question.firstOption;
-                lowerQuestionSmallText.text = str;
+                topQuestionSmallText.text = str;
                 var fixText = ArabicSupport.ArabicFixer.Fix(str);
                 topQuestionSmallText.text = ReverseText(fixText);
             }
