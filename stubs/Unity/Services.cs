@@ -60,12 +60,12 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Values are kept in a JSON file so that they last across launches. The file's place is a
-	/// setting: the PLAYERPREFS environment variable, or path.
+	/// Values are kept in a JSON file so that they last across launches. The player sets the file's
+	/// place through path, from its PLAYERPREFS setting.
 	/// </summary>
 	public static class PlayerPrefs
 	{
-		static string file = Environment.GetEnvironmentVariable("PLAYERPREFS") ?? "playerprefs.json";
+		static string file = "playerprefs.json";
 		static Dictionary<string, string> values;
 
 		public static string path
